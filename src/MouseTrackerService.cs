@@ -27,8 +27,9 @@ namespace WebSocketServer.Services
                 string result = ScitepMouseEventsWrapper.StartMeasure(TIME_INTERVAL);
                 Send(result);
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                Send("Exception: " + exception.Message);
             }
         }
       
