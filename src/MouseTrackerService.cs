@@ -14,17 +14,17 @@ namespace WebSocketServer.Services
         {
             try
             {
-                int TIME_INTERVAL;
+                int interval;
                 // Unparsable, empty or "0" input leaves the value at 0, which the next check turns
                 // into the default.
-                Int32.TryParse(e.Data, out TIME_INTERVAL);
-                if (TIME_INTERVAL == 0)
+                Int32.TryParse(e.Data, out interval);
+                if (interval == 0)
                 {
                     // Default interval of 12 is used for missing or zero input; negative numbers
                     // pass through unchanged.
-                    TIME_INTERVAL = 12;
+                    interval = 12;
                 }
-                string result = ScitepMouseEventsWrapper.StartMeasure(TIME_INTERVAL);
+                string result = ScitepMouseEventsWrapper.StartMeasure(interval);
                 Send(result);
             }
             catch (Exception exception)
